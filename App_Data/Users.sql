@@ -1,0 +1,1 @@
+CREATE TABLE Users (UserLoginName NVARCHAR(100) NOT NULL, UserGroupName NVARCHAR(100));

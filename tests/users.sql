@@ -1,0 +1,1 @@
+INSERT INTO Users VALUES ('ann', NULL), ('bob', 'sales');
