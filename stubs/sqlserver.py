@@ -54,7 +54,7 @@ class Connection(socketserver.StreamRequestHandler):
                 out = bytes([0, 0, 11, 0, 6, 1, 0, 17, 0, 1, 0xFF, 14, 0, 0, 0, 0, 0, 2])
             elif kind == 0x10:
                 ack = b'\x01\x74\x00\x00\x04' + text('stub') + b'\x0e\x00\x00\x00'
-                out = b'\xe3\x08\x00\x07\x05\x09\x04\xd0\x00\x34\x00' + struct.pack('<BH', 0xAD, len(ack)) + ack + done(0)
+                out = b'\xe3\x08\x00\x07\x05' + NVARCHAR[3:] + b'\x00' + struct.pack('<BH', 0xAD, len(ack)) + ack + done(0)
             else:
                 out = query(data)
             self.wfile.write(struct.pack('>BBHHBB', 4, 1, len(out) + 8, 0, 1, 0) + out)
