@@ -88,13 +88,12 @@ namespace ASP
             {
                 var appSetting = Util.LoadSettingFromCookie(request, "OpenLinkInApp");
                 // With no stored preference, the visitor is sent to the Android download page.
-                // Only "true" goes to the app, and "false" stays on the site. Any other text makes
-                // Convert.ToBoolean throw here, outside the try.
+                // Only "true" goes to the app; "false" or any other text stays on the site.
                 if (string.IsNullOrEmpty(appSetting))
                 {
                     dsMobile.RedirectToAndroid(HttpContext.Current);
                 }
-                else if (Convert.ToBoolean(appSetting))
+                else if (bool.TryParse(appSetting, out bool openInApp) && openInApp)
                 {
                     dsMobile.RedirectToApp(HttpContext.Current);
                 }
